@@ -12,6 +12,7 @@ namespace Contents
         {
             // Every request is handled by webContents; the sub* and test routines below are never
             // called from here.
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             webContents wc = new webContents();
 
             wc.subExecute();
