@@ -91,7 +91,7 @@ namespace Contents
 			if (this.strRootDir.Length == 0) {
 				return;
 			}
-			string strPassword = this.strRootDir + "\\" + clsCommon.glbFilePassAdmin;
+			string strPassword = this.strRootDir + "/" + clsCommon.glbFilePassAdmin;
 			string strPass =clsCommon.funcGetPassword (strPassword);
 			if (strPass.Length > 0) {
 				this.strAdminPassowrd = strPass;
@@ -102,7 +102,7 @@ namespace Contents
 			if (this.strCurrentDir.Length == 0) {
 				return;
 			}
-			string strPassword = this.strCurrentDir + "\\" + clsCommon.glbFilePassView;
+			string strPassword = this.strCurrentDir + "/" + clsCommon.glbFilePassView;
 			string strPass =clsCommon.funcGetPassword (strPassword);
 			if (strPass.Length > 0) {
 				this.strDispPassowrd = strPass;

@@ -59,7 +59,7 @@ namespace Contents
 			private bool funcIsViewFolder(string strFolder)
 			{
 				if (strFolder.Length == 0) return true;													//不明ならスルー
-				string strPassFile = strFolder + "\\" + clsCommon.glbFilePassView;
+				string strPassFile = strFolder + "/" + clsCommon.glbFilePassView;
 				if (File.Exists (strPassFile)) {
 					return false;
 				} else {

@@ -747,7 +747,7 @@ namespace Contents
 
             string strCurrentPath = objEnvironments.strCurrentDir.Substring(objEnvironments.strRootDir.Length);
 
-            string[] strPath = strCurrentPath.Split(new char[] { '\\' });
+            string[] strPath = strCurrentPath.Split(new char[] { '\\', '/' });
             foreach (string strFolderName in strPath)
             {
                 if (strFolderName.Length > 0)
