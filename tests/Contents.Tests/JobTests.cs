@@ -88,10 +88,13 @@ namespace Contents.Tests
             cgi.funcWrite("share/top.txt", "1");
             cgi.funcWrite("share/sub/deep.txt", "2");
             cgi.funcWrite("share/sub/other.doc", "3");
+            cgi.funcWrite("share/locked/__pass_lock.txt", "himitsu");
+            cgi.funcWrite("share/locked/plan.txt", "4");
             string strPage = cgi.funcPost(cgi.funcLink("search", cgi.strShare), "condition", "*.txt");
             Assert.Contains(">top</td>", strPage);
             Assert.Contains(">sub / deep</td>", strPage);
             Assert.DoesNotContain("other", strPage);
+            Assert.DoesNotContain("plan", strPage);
 
             strPage = cgi.funcPost(cgi.funcLink("search", cgi.strShare), "condition", "");
             Assert.Contains("検索条件が未入力です", strPage);

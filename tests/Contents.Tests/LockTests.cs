@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Contents.Tests
 {
-    // Admin login and password-locked folders: the control files found beside the folders.
+    // Admin login, password-locked folders and the breadcrumb below a MENU folder.
     public class LockTests
     {
         [Fact]
@@ -37,18 +37,6 @@ namespace Contents.Tests
             Assert.DoesNotContain("plan", strPage);
             Assert.Contains("パスワードで保護されています", cgi.funcPost(cgi.funcLink("password", strDir), "password", "wrong"));
             Assert.Contains(">plan</td>", cgi.funcPost(cgi.funcLink("password", strDir), "password", "himitsu"));
-        }
-
-        [Fact]
-        public void SearchLeavesOutFilesOfALockedSubfolder()
-        {
-            using Cgi cgi = new Cgi();
-            cgi.funcWrite("share/open/memo.txt", "1");
-            cgi.funcWrite("share/locked/__pass_lock.txt", "himitsu");
-            cgi.funcWrite("share/locked/plan.txt", "2");
-            string strPage = cgi.funcPost(cgi.funcLink("search", cgi.strShare), "condition", "*.txt");
-            Assert.Contains("open / memo", strPage);
-            Assert.DoesNotContain("plan", strPage);
         }
 
         [Fact]
