@@ -2,7 +2,7 @@
  * Reads a whole request body, decodes it with the given encoding or with UTF-8, and splits it into
  * name and value pairs on '&' and '=', storing them in Parameters. Parse runs once from either
  * constructor and sets Success only when at least one pair was kept. Names and values are trimmed
- * but not URL-decoded, so percent escapes and '+' stay as sent.
+ * but not URL-decoded, so percent escapes and '+' stay as sent; a repeated name keeps its last value.
  */
 using System;
 using System.IO;
@@ -81,7 +81,7 @@ namespace Contents
         {
             //フォームデータのnameとvalueの存在を確認
             if (!string.IsNullOrWhiteSpace(name) && !string.IsNullOrWhiteSpace(value))
-                Parameters.Add(name.Trim(), value.Trim());
+                Parameters[name.Trim()] = value.Trim();
         }
 
 		// パース結果フラグ

@@ -47,6 +47,8 @@ namespace Contents
 				}
 			}
 			this.subSetRootFolder();
+			if (this.strRootDir.Length == 0) this.strCurrentDir = "";			//MENUにないフォルダは表示しない
+			if (this.strAdminPassowrd.Length == 0) this.flgAdmin = false;		//管理者パスワードがなければ管理者モードなし
 		}
 
 		private void subSetRootFolder()
@@ -71,7 +73,7 @@ namespace Contents
 				}
 			}
 		}
-		private bool funcIsUnderRoot(string strDir)
+		public bool funcIsUnderRoot(string strDir)
 		{
 			try {
 				string strRoot = Path.GetFullPath (this.strRootDir).TrimEnd (Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
@@ -102,10 +104,12 @@ namespace Contents
 			if (this.strCurrentDir.Length == 0) {
 				return;
 			}
-			string strPassword = this.strCurrentDir + "/" + clsCommon.glbFilePassView;
-			string strPass =clsCommon.funcGetPassword (strPassword);
-			if (strPass.Length > 0) {
-				this.strDispPassowrd = strPass;
+			for (string strDir = this.strCurrentDir; this.strDispPassowrd.Length == 0 && this.funcIsUnderRoot (strDir); strDir = Path.GetDirectoryName (strDir)) {	//上位フォルダのロックも有効
+				string strPassword = strDir + "/" + clsCommon.glbFilePassView;
+				string strPass =clsCommon.funcGetPassword (strPassword);
+				if (strPass.Length > 0) {
+					this.strDispPassowrd = strPass;
+				}
 			}
 		}
 		public class webParameter
@@ -274,9 +278,8 @@ namespace Contents
 			int nLength = funcReadPostData ();													//C#でpostを読む
 
 			string strPost = this.encSjis.GetString(this.bPostData);
-			string strPost1 = System.Web.HttpUtility.UrlDecode (strPost, this.encSjis);
 
-			return strPost1;
+			return strPost;
 		}
 		private int funcReadPostData()
 		{
@@ -289,7 +292,7 @@ namespace Contents
 
 					int nReaded;
 					if (nLength < 4096) {
-						nReaded = binReader.Read (this.bPostData, 0, nLength);
+						this.bPostData = binReader.ReadBytes (nLength);
 					} else {
 						int nAddpoint = 0;
 						while (nLength > 0) {
@@ -302,7 +305,7 @@ namespace Contents
 						}
 					}
 					binReader.Close ();
-				return nLength;
+				return this.bPostData.Length;
 			} else {
 				return 0;
 			}

@@ -36,7 +36,7 @@ namespace Contents
 				this.strAttr = "F";
 				string strUpperFolder = Path.GetDirectoryName (this.strFullName);
 				if (strUpperFolder.Length > strCurrent.Length) {
-					bool flgFolderView = this.funcIsViewFolder (strUpperFolder);
+					bool flgFolderView = this.funcIsViewFolder (strUpperFolder, strCurrent);
 					if (flgFolderView == false) {
 						this.strAttr = "";
 						this.strFullName = "";
@@ -56,15 +56,16 @@ namespace Contents
 				if (strUpperFolder.Length > 0) this.strFileName = strUpperFolder + " / " + this.strFileName;
 				this.dtUpdate = File.GetLastWriteTime (this.strFullName);
 			}
-			private bool funcIsViewFolder(string strFolder)
+			private bool funcIsViewFolder(string strFolder, string strCurrent)
 			{
 				if (strFolder.Length == 0) return true;													//不明ならスルー
-				string strPassFile = strFolder + "/" + clsCommon.glbFilePassView;
-				if (File.Exists (strPassFile)) {
-					return false;
-				} else {
-					return true;
+				for (; strFolder.Length > strCurrent.Length; strFolder = Path.GetDirectoryName (strFolder)) {	//検索開始フォルダまでの途中のロックも有効
+					string strPassFile = strFolder + "/" + clsCommon.glbFilePassView;
+					if (File.Exists (strPassFile)) {
+						return false;
+					}
 				}
+				return true;
 
 			}
 			public void subFolderParse (string strFolder,string strCurrent)
@@ -75,7 +76,7 @@ namespace Contents
 				string strPath = Path.GetDirectoryName (this.strFullName);
 				clsCommon.logOut("strPath:[" + strPath + "]");
 				if (strPath.Length > strCurrent.Length) {
-					bool flgFolderView = this.funcIsViewFolder (strPath);
+					bool flgFolderView = this.funcIsViewFolder (strPath, strCurrent);
 					if (flgFolderView == false) {
 						this.strAttr = "";
 						this.strFullName = "";

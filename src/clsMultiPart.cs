@@ -17,7 +17,7 @@ namespace Contents
 		{
 			bPostData = _bPostData;													//post data
 			clsCommon.logOut ("bPostData>length:[" + bPostData.Length + "]");
-			string strContentType = Environment.GetEnvironmentVariable ("CONTENT_TYPE");
+			string strContentType = Environment.GetEnvironmentVariable ("CONTENT_TYPE") ?? "";
 			string strB1 = "multipart/form-data; boundary=";
 			int pos = strContentType.IndexOf (strB1);
 			if (pos >= 0) {

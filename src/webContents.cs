@@ -34,18 +34,26 @@ namespace Contents
                 }
                 //パスワードの処理
                 if (objEnvironments.strFuncName == clsCommon.glbFuncPassword ||
-                    objEnvironments.strFuncName == clsCommon.glbFuncDisp)
+                    objEnvironments.strFuncName == clsCommon.glbFuncDisp ||
+                    objEnvironments.strFuncName == clsCommon.glbFuncDownload ||
+                    objEnvironments.strFuncName == clsCommon.glbFuncSearch)
                 {
-                    string strPosition = objEnvironments.funcGetValues(clsCommon.glbPosition);
-                    if (strPosition != clsCommon.glbPositionUp)
+                    string strPassword = objEnvironments.funcGetPostValues("password");
+                    if (objEnvironments.strDispPassowrd != strPassword)
                     {
-                        string strPassword = objEnvironments.funcGetPostValues("password");
-                        if (objEnvironments.strDispPassowrd != strPassword)
-                        {
-                            subInputPassword();
-                            return;
-                        }
+                        subInputPassword();
+                        return;
                     }
+                }
+                //管理者機能は管理者モードのみ
+                if (!objEnvironments.flgAdmin &&
+                    (objEnvironments.strFuncName == clsCommon.glbFuncUpload ||
+                     objEnvironments.strFuncName == clsCommon.glbFuncDel ||
+                     objEnvironments.strFuncName == clsCommon.glbFuncDelCheck ||
+                     objEnvironments.strFuncName == clsCommon.glbFuncMkdir))
+                {
+                    subError2("　管理者モードではありません。");
+                    return;
                 }
 
                 //Download機能は別処理
@@ -97,7 +105,9 @@ namespace Contents
                     {
                         //管理者モード
                         subAdmin();
-                        strFuncName = clsCommon.glbFuncDisp;
+                        //ロックされたフォルダは管理者以外に表示しない
+                        if (objEnvironments.flgAdmin || objEnvironments.strDispPassowrd.Length == 0)
+                            strFuncName = clsCommon.glbFuncDisp;
                     }
                     if (strFuncName == clsCommon.glbFuncDisp)
                     {
@@ -197,6 +207,11 @@ namespace Contents
             string strSelect = objEnvironments.funcGetPostValues("select");
             string strFileName = objEnvironments.funcGetPostValues("filename");
             string strFullName = objEnvironments.strCurrentDir + "/" + strFileName;
+            if (strFileName.Length == 0 || strFileName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || strFileName == "." || strFileName == "..")
+            {
+                subError("　ファイル名[" + HttpUtility.HtmlEncode(strFileName) + "]が不正です。");
+                return;
+            }
 
             bool flgDirectory = false;
             FileAttributes fa = File.GetAttributes(strFullName);
@@ -215,7 +230,7 @@ namespace Contents
                     }
                     catch (Exception ex)
                     {
-                        subError("　フォルダ[" + strFileName + "]の削除に失敗しました。<BR>[" + ex.Message + "]");
+                        subError("　フォルダ[" + HttpUtility.HtmlEncode(strFileName) + "]の削除に失敗しました。<BR>[" + HttpUtility.HtmlEncode(ex.Message) + "]");
                     }
                 }
                 else
@@ -226,7 +241,7 @@ namespace Contents
                     }
                     catch (Exception ex)
                     {
-                        subError("　ファイル[" + strFileName + "]の削除に失敗しました。<BR>[" + ex.Message + "]");
+                        subError("　ファイル[" + HttpUtility.HtmlEncode(strFileName) + "]の削除に失敗しました。<BR>[" + HttpUtility.HtmlEncode(ex.Message) + "]");
                     }
                 }
             }
@@ -276,6 +291,7 @@ namespace Contents
         {
             string strFname = objEnvironments.funcGetPostValues("fname").Trim();
             string strPath = objEnvironments.funcGetPostValues("path").Trim();
+            if (!objEnvironments.funcIsUnderRoot(strPath)) strPath = objEnvironments.strCurrentDir;   //MENUのフォルダ外には作らない
             string strNewPath = strPath + "/" + strFname;
             bool flgErr = false;
 
@@ -288,7 +304,7 @@ namespace Contents
             {
                 if (Directory.Exists(strNewPath))
                 {
-                    subError("　フォルダ[" + strFname + "]は既に存在します。");
+                    subError("　フォルダ[" + HttpUtility.HtmlEncode(strFname) + "]は既に存在します。");
                     flgErr = true;
                 }
                 else
@@ -297,7 +313,7 @@ namespace Contents
                     char[] chRtn = Path.GetInvalidFileNameChars();
                     if (strFname.IndexOfAny(chRtn) >= 0)
                     {
-                        subError("　フォルダ名[" + strFname + "]が不正です。");
+                        subError("　フォルダ名[" + HttpUtility.HtmlEncode(strFname) + "]が不正です。");
                         flgErr = true;
                     }
                 }     
@@ -312,7 +328,7 @@ namespace Contents
                 }
                 catch (Exception ex)
                 {
-                    subError("　エラーが発生しました[" + ex.Message + "]。");
+                    subError("　エラーが発生しました[" + HttpUtility.HtmlEncode(ex.Message) + "]。");
                     flgErr = true;
                 }
             }
@@ -327,12 +343,15 @@ namespace Contents
 
             subHtmlHeader();
             string strTitle = objEnvironments.funcGetValues(clsCommon.glbTitle);
-            string strMessage = strTitle + "のコンテンツはパスワードで保護されています。";
+            string strMessage = HttpUtility.HtmlEncode(strTitle) + "のコンテンツはパスワードで保護されています。";
             string strImage = clsCommon.glbImageFolder + "/warning.gif";
-            string strLink = funcMakeLink(clsCommon.glbFuncPassword, objEnvironments.strCurrentDir);
+            //ダウンロード・検索はパスワード入力後にそのまま実行
+            string strFunc = objEnvironments.strFuncName == clsCommon.glbFuncDisp ? clsCommon.glbFuncPassword : objEnvironments.strFuncName;
+            string strLink = funcMakeLink(strFunc, objEnvironments.strCurrentDir);
             sbBuffer.Append("<table class=\"ErrTable\" align=\"center\">\n");
             sbBuffer.Append("<tr><td>\n");
             sbBuffer.Append("<form action=\"" + strLink + "\" method=\"post\">\n");
+            sbBuffer.Append("<input type=\"hidden\" name=\"condition\" value=\"" + HttpUtility.HtmlEncode(objEnvironments.funcGetPostValues("condition")) + "\">\n");
             sbBuffer.Append("<tr><td align=\"center\" class=\"warning\"><img src=\"" + strImage + "\" width=\"30\" height=\"30\">&nbsp;&nbsp;" + strMessage + "</td></tr>\n");
             sbBuffer.Append("<tr><td align=\"center\"><label for=\"pw\"><b>パスワード：</b></label><input type=\"password\" name=\"password\" id=\"pw\" size=\"20\">\n");
             sbBuffer.Append("&nbsp;&nbsp;<button type=\"submit\" name=\"submit\" value=\"送信\"><font color=\"#006600\"><b>送&nbsp;信</b></font>\n");
@@ -350,19 +369,23 @@ namespace Contents
             string strPath = objEnvironments.strCurrentDir;
             string strFileName = Path.GetFileName(strPath);
 
-            if (!File.Exists(strPath))
+            //パスワードファイルは管理者のみ
+            string strCmpFile = strFileName.ToLower();
+            if (!File.Exists(strPath) ||
+                (!objEnvironments.flgAdmin && (strCmpFile == clsCommon.glbFilePassAdmin || strCmpFile == clsCommon.glbFilePassView)))
             {
-                subError2("ファイルがありません[" + strPath + "]");
+                subError2("ファイルがありません[" + HttpUtility.HtmlEncode(strPath) + "]");
             }
             else
             {
                 // レスポンス・ヘッダにファイル名情報追加
+                clsCommon.printf("Content-type: application/octet-stream");
                 clsCommon.printf("Content-Disposition: attachment; filename=" + strFileName + "\n");
 
                 // ダウンロードするファイル付け
                 byte[] contents = new byte[2048];
 
-                BinaryReader infile = new BinaryReader(File.Open(strPath, FileMode.Open));
+                BinaryReader infile = new BinaryReader(File.Open(strPath, FileMode.Open, FileAccess.Read, FileShare.Read));
                 BinaryWriter outstream = new BinaryWriter(Console.OpenStandardOutput());
 
                 while (true)
@@ -422,7 +445,7 @@ namespace Contents
             sbBuffer.Append("<table class=\"table4\" align=\"center\">\n");
 
             //Title
-            strLink = objEnvironments.funcGetValues(clsCommon.glbTitle);
+            strLink = HttpUtility.HtmlEncode(objEnvironments.funcGetValues(clsCommon.glbTitle));
             sbBuffer.Append("<tr><td width=\"1%\"></td><td class=\"title\" width=\"45%\">" + strLink + "</td>\n");
 
             //管理者モードの場合はカラム追加
@@ -546,7 +569,7 @@ namespace Contents
                     sbBuffer.Append("<td class=\"TextData\">" + objFileItem.strFileName + "</td>\n");
                 }
             }
-            sbBuffer.Append("<td class=\"NumData\">" + objFileItem.dtUpdate.ToString("yyyy/MM/dd hh:mm") + "</td>\n");
+            sbBuffer.Append("<td class=\"NumData\">" + objFileItem.dtUpdate.ToString("yyyy/MM/dd HH:mm") + "</td>\n");
             sbBuffer.Append("</tr>\n");
             return sbBuffer;
         }
@@ -694,7 +717,7 @@ namespace Contents
             {
                 sbBuffer.Append("<td class=\"TextData\" >" + objFileItem.strFileName + "</td>\n");
             }
-            sbBuffer.Append("<td class=\"NumData\" >" + objFileItem.dtUpdate.ToString("yyyy/MM/dd hh:mm") + "</td>\n");
+            sbBuffer.Append("<td class=\"NumData\" >" + objFileItem.dtUpdate.ToString("yyyy/MM/dd HH:mm") + "</td>\n");
 
             sbBuffer.Append("</tr>\n");
             return sbBuffer;
@@ -905,7 +928,7 @@ namespace Contents
             StringBuilder sbHtml = new StringBuilder();
             sbHtml.Append("Content-type: text/html\n");
             sbHtml.Append("charset:" + clsCommon.glbCharset + "\n\n");
-            sbHtml.Append("<html><head><title>" + strTitle + "</title>\n");
+            sbHtml.Append("<html><head><title>" + HttpUtility.HtmlEncode(strTitle) + "</title>\n");
             sbHtml.Append("<meta http-equiv=\"Content-Type\" content=\"text/html; charset=" + clsCommon.glbCharset + "\" />\n");
             //キャッシュ配信させない為
             sbHtml.Append("<meta http-equiv=\"Pragma\" content=\"no-cache\" />\n");

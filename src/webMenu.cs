@@ -14,9 +14,7 @@ namespace Contents
 			objEnvironments = _objEnvironments;
 
 			string strConfig = objEnvironments.funcGetValues ("config");				
-			if (strConfig.Length > 0) {
-				this.objConfigdata = new clsConfigData (strConfig);
-			}
+			this.objConfigdata = new clsConfigData (strConfig);						//未指定なら項目なし
 		}
 
 		public void subExecute()

@@ -51,9 +51,16 @@ namespace Contents.Tests
             Assert.DoesNotContain("__news", strPage);
             Assert.DoesNotContain("__contents", strPage);
 
+            cgi.funcWrite("share/__pass_admin.txt", "kanri");
             strPage = cgi.funcGet(cgi.funcLink("disp", cgi.strShare, "user", "admin"));
             Assert.Contains(">__news</font>", strPage);
             Assert.Contains(">__contents</font>", strPage);
+
+            cgi.subSettings("MENU|<社外秘>資料," + cgi.strShare);
+            strPage = cgi.funcGet(Cgi.funcQuery("config", cgi.strConfig, "title", "<社外秘>資料"));
+            Assert.Contains("<title>&lt;社外秘&gt;資料</title>", strPage);
+            Assert.Contains(">&lt;社外秘&gt;資料</td>", strPage);
+            Assert.Contains(">report</td>", strPage);
         }
 
         [Fact]
@@ -74,11 +81,18 @@ namespace Contents.Tests
             string strFile = Path.Combine(cgi.strShare, "data.bin");
             File.WriteAllBytes(strFile, bData);
             byte[] bOut = cgi.funcRun(cgi.funcLink("download", strFile));
-            byte[] bHead = Encoding.ASCII.GetBytes("Content-Disposition: attachment; filename=data.bin\n\n");
+            byte[] bHead = Encoding.ASCII.GetBytes("Content-type: application/octet-stream\nContent-Disposition: attachment; filename=data.bin\n\n");
             Assert.Equal(bHead.Concat(bData), bOut);
+            using (FileStream fs = new FileStream(strFile, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Equal(bHead.Concat(bData), cgi.funcRun(cgi.funcLink("download", strFile)));
+            }
 
             string strPage = cgi.funcGet(cgi.funcLink("download", strFile + ".none"));
             Assert.Contains("ファイルがありません", strPage);
+            string strPass = cgi.funcWrite("share/__pass_admin.txt", "kanri");
+            Assert.Contains("ファイルがありません", cgi.funcGet(cgi.funcLink("download", strPass)));
+            Assert.EndsWith("kanri", cgi.funcGet(cgi.funcLink("download", strPass, "user", "admin")));
         }
 
         [Fact]
@@ -90,11 +104,22 @@ namespace Contents.Tests
             cgi.funcWrite("share/sub/other.doc", "3");
             cgi.funcWrite("share/locked/__pass_lock.txt", "himitsu");
             cgi.funcWrite("share/locked/plan.txt", "4");
+            cgi.funcWrite("share/locked/inner/memo.txt", "5");
             string strPage = cgi.funcPost(cgi.funcLink("search", cgi.strShare), "condition", "*.txt");
             Assert.Contains(">top</td>", strPage);
             Assert.Contains(">sub / deep</td>", strPage);
             Assert.DoesNotContain("other", strPage);
             Assert.DoesNotContain("plan", strPage);
+            Assert.DoesNotContain("memo", strPage);
+
+            string strLocked = Path.Combine(cgi.strShare, "locked");
+            strPage = cgi.funcPost(cgi.funcLink("search", strLocked), "condition", "*.txt");
+            Assert.Contains("パスワードで保護されています", strPage);
+            Assert.Contains("name=\"condition\" value=\"*.txt\"", strPage);
+            Assert.DoesNotContain(">plan</td>", strPage);
+            strPage = cgi.funcPost(cgi.funcLink("search", strLocked), "condition", "*.txt", "password", "himitsu");
+            Assert.Contains(">plan</td>", strPage);
+            Assert.Contains(">inner / memo</td>", strPage);
 
             strPage = cgi.funcPost(cgi.funcLink("search", cgi.strShare), "condition", "");
             Assert.Contains("検索条件が未入力です", strPage);
@@ -105,6 +130,7 @@ namespace Contents.Tests
         public void NewFolderIsMadeUnlessTheNameIsEmptyOrTaken()
         {
             using Cgi cgi = new Cgi();
+            cgi.funcWrite("share/__pass_admin.txt", "kanri");
             string strQuery = cgi.funcLink("mkdir", cgi.strShare, "user", "admin");
             string strPath = clsCommon.funcScramble(cgi.strShare);
             string strPage = cgi.funcPost(strQuery, "fname", "議事録", "path", strPath);
@@ -113,6 +139,14 @@ namespace Contents.Tests
 
             Assert.Contains("フォルダ名が入力されていません", cgi.funcPost(strQuery, "fname", "", "path", strPath));
             Assert.Contains("フォルダ[議事録]は既に存在します", cgi.funcPost(strQuery, "fname", "議事録", "path", strPath));
+
+            cgi.funcPost(strQuery, "fname", "R&D 100%", "path", strPath);
+            Assert.True(Directory.Exists(Path.Combine(cgi.strShare, "R&D 100%")));
+            Assert.Contains("フォルダ[R&amp;D 100%]は既に存在します", cgi.funcPost(strQuery, "fname", "R&D 100%", "path", strPath));
+
+            strPage = cgi.funcPost(cgi.funcLink("mkdir", cgi.strShare), "fname", "無断", "path", strPath);
+            Assert.Contains("管理者モードではありません", strPage);
+            Assert.False(Directory.Exists(Path.Combine(cgi.strShare, "無断")));
         }
 
         [Fact]
@@ -127,8 +161,13 @@ namespace Contents.Tests
                 .Concat(bData).Concat(Cgi.encSjis.GetBytes("\r\n------WebKitFormBoundaryX\r\n"
                 + "Content-Disposition: form-data; name=\"submit\"\r\n\r\n送信\r\n"
                 + "------WebKitFormBoundaryX--\r\n")).ToArray();
+            string strPage = Cgi.encSjis.GetString(cgi.funcRun(cgi.funcLink("upload", cgi.strShare, "user", "admin"), strType, bBody));
+            Assert.Contains("管理者モードではありません", strPage);
+            Assert.False(File.Exists(Path.Combine(cgi.strShare, "資料.bin")));
+
+            cgi.funcWrite("share/__pass_admin.txt", "kanri");
             string strQuery = cgi.funcLink("upload", cgi.strShare, "user", "admin");
-            string strPage = Cgi.encSjis.GetString(cgi.funcRun(strQuery, strType, bBody));
+            strPage = Cgi.encSjis.GetString(cgi.funcRun(strQuery, strType, bBody));
             Assert.Equal(bData, File.ReadAllBytes(Path.Combine(cgi.strShare, "資料.bin")));
             Assert.Contains(">資料</td>", strPage);
 
@@ -140,6 +179,7 @@ namespace Contents.Tests
         public void DeleteAsksFirstThenDeletesOnYesOnly()
         {
             using Cgi cgi = new Cgi();
+            cgi.funcWrite("share/__pass_admin.txt", "kanri");
             string strFile = cgi.funcWrite("share/old.txt", "x");
             cgi.funcWrite("share/full/keep.txt", "y");
             string strPage = cgi.funcGet(cgi.funcLink("delcheck", strFile, "user", "admin"));
@@ -150,6 +190,8 @@ namespace Contents.Tests
             string strQuery = cgi.funcLink("delete", cgi.strShare, "user", "admin");
             string strName = clsCommon.funcScramble("old.txt");
             cgi.funcPost(strQuery, "select", "No", "filename", strName);
+            Assert.True(File.Exists(strFile));
+            cgi.funcPost(cgi.funcLink("delete", cgi.strShare), "select", "Yes", "filename", strName);
             Assert.True(File.Exists(strFile));
             cgi.funcPost(strQuery, "select", "Yes", "filename", strName);
             Assert.False(File.Exists(strFile));
@@ -168,6 +210,9 @@ namespace Contents.Tests
             string strPage = cgi.funcGet(cgi.funcLink("disp", Path.Combine(cgi.strRoot, "outside")));
             Assert.Contains(">inside</td>", strPage);
             Assert.DoesNotContain("secret", strPage);
+
+            strPage = cgi.funcGet(Cgi.funcQuery("func", "disp", "dir", cgi.strShare, "title", "旧名", "config", cgi.strConfig));
+            Assert.DoesNotContain("inside", strPage);
         }
     }
 }

@@ -37,6 +37,21 @@ namespace Contents.Tests
             Assert.DoesNotContain("plan", strPage);
             Assert.Contains("パスワードで保護されています", cgi.funcPost(cgi.funcLink("password", strDir), "password", "wrong"));
             Assert.Contains(">plan</td>", cgi.funcPost(cgi.funcLink("password", strDir), "password", "himitsu"));
+            Assert.DoesNotContain("plan", cgi.funcGet(cgi.funcLink("disp", strDir, "position", "up")));
+
+            string strSub = Path.Combine(strDir, "sub");
+            cgi.funcWrite("share/locked/sub/memo.txt", "x");
+            Assert.Contains("パスワードで保護されています", cgi.funcGet(cgi.funcLink("disp", strSub)));
+            Assert.Contains(">memo</td>", cgi.funcPost(cgi.funcLink("password", strSub), "password", "himitsu"));
+
+            string strFile = Path.Combine(strSub, "memo.txt");
+            strPage = cgi.funcGet(cgi.funcLink("download", strFile));
+            Assert.Contains("パスワードで保護されています", strPage);
+            Assert.Contains("?" + cgi.funcLink("download", strFile) + "\" method", strPage);
+            Assert.EndsWith("\n\nx", cgi.funcPost(cgi.funcLink("download", strFile), "password", "himitsu"));
+
+            cgi.funcWrite("share/__pass_admin.txt", "kanri");
+            Assert.DoesNotContain("plan", cgi.funcPost(cgi.funcLink("admin", strDir), "password", "wrong"));
         }
 
         [Fact]

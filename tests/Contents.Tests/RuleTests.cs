@@ -63,9 +63,9 @@ namespace Contents.Tests
         [Fact]
         public void ContentParserSplitsTheBodyIntoParameters()
         {
-            HttpContentParser objParser = new HttpContentParser(new MemoryStream(Encoding.UTF8.GetBytes("a=1& b = x+y &empty=&c=%41")));
+            HttpContentParser objParser = new HttpContentParser(new MemoryStream(Encoding.UTF8.GetBytes("a=1& b = x+y &empty=&c=%41&a=2")));
             Assert.True(objParser.Success);
-            Assert.Equal("1", objParser.Parameters["a"]);
+            Assert.Equal("2", objParser.Parameters["a"]);
             Assert.Equal("x+y", objParser.Parameters["b"]);
             Assert.Equal("%41", objParser.Parameters["c"]);
             Assert.False(objParser.Parameters.ContainsKey("empty"));
