@@ -7,23 +7,23 @@ namespace Contents
     class Misc
     {
         /// <summary>
-        /// Returns the first offset at or after startIndex where serachFor occurs in full, or -1.
-        /// serachFor must hold at least one byte, because its first byte is read before any length
+        /// Returns the first offset at or after startIndex where searchFor occurs in full, or -1.
+        /// searchFor must hold at least one byte, because its first byte is read before any length
         /// check.
         /// </summary>
-        public static int IndexOf(byte[] searchWithin, byte[] serachFor, int startIndex)
+        public static int IndexOf(byte[] searchWithin, byte[] searchFor, int startIndex)
         {
             int index = 0;
-            int startPos = Array.IndexOf(searchWithin, serachFor[0], startIndex);
+            int startPos = Array.IndexOf(searchWithin, searchFor[0], startIndex);
 
             if (startPos != -1)
             {
                 while ((startPos + index) < searchWithin.Length)
                 {
-                    if (searchWithin[startPos + index] == serachFor[index])
+                    if (searchWithin[startPos + index] == searchFor[index])
                     {
                         index++;
-                        if (index == serachFor.Length)
+                        if (index == searchFor.Length)
                         {
                             return startPos;
                         }
@@ -32,7 +32,7 @@ namespace Contents
                     {
                         // On a mismatch the scan restarts at the next occurrence of the first byte
                         // after the current start, so overlapping candidates are still tried.
-                        startPos = Array.IndexOf<byte>(searchWithin, serachFor[0], startPos + 1);
+                        startPos = Array.IndexOf<byte>(searchWithin, searchFor[0], startPos + 1);
                         if (startPos == -1)
                         {
                             return -1;

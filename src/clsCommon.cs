@@ -322,7 +322,7 @@ namespace Contents
         //----------------------------------------------------------
         //拡張子とアイコン処理
         //----------------------------------------------------------
-        public static String funcFileExtensionGiff(String strExt)
+        public static String funcFileExtensionGif(String strExt)
         {
             // Matches only lowercase extensions without the dot, such as "pdf"; anything else,
             // including "XLS", "xlsx" or ".pdf", gets the default icon.

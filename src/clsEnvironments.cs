@@ -14,8 +14,8 @@ namespace Contents
 		public string strBackground = clsCommon.glbBackground;
 		public string strCurrentDir = "";
 		public string strRootDir = "";
-		public string strAdminPassowrd = "";
-		public string strDispPassowrd = "";
+		public string strAdminPassword = "";
+		public string strDispPassword = "";
 		public bool flgAdmin = false;
 		public string strSortItem = clsCommon.glbSortName;
 		public string strSortSeq = clsCommon.glbSortSeqA;
@@ -48,7 +48,7 @@ namespace Contents
 			}
 			this.subSetRootFolder();
 			if (this.strRootDir.Length == 0) this.strCurrentDir = "";			//MENUにないフォルダは表示しない
-			if (this.strAdminPassowrd.Length == 0) this.flgAdmin = false;		//管理者パスワードがなければ管理者モードなし
+			if (this.strAdminPassword.Length == 0) this.flgAdmin = false;		//管理者パスワードがなければ管理者モードなし
 		}
 
 		private void subSetRootFolder()
@@ -96,7 +96,7 @@ namespace Contents
 			string strPassword = this.strRootDir + "/" + clsCommon.glbFilePassAdmin;
 			string strPass =clsCommon.funcGetPassword (strPassword);
 			if (strPass.Length > 0) {
-				this.strAdminPassowrd = strPass;
+				this.strAdminPassword = strPass;
 			}
 		}
 		private void subSetDispPassword()
@@ -104,11 +104,11 @@ namespace Contents
 			if (this.strCurrentDir.Length == 0) {
 				return;
 			}
-			for (string strDir = this.strCurrentDir; this.strDispPassowrd.Length == 0 && this.funcIsUnderRoot (strDir); strDir = Path.GetDirectoryName (strDir)) {	//上位フォルダのロックも有効
+			for (string strDir = this.strCurrentDir; this.strDispPassword.Length == 0 && this.funcIsUnderRoot (strDir); strDir = Path.GetDirectoryName (strDir)) {	//上位フォルダのロックも有効
 				string strPassword = strDir + "/" + clsCommon.glbFilePassView;
 				string strPass =clsCommon.funcGetPassword (strPassword);
 				if (strPass.Length > 0) {
-					this.strDispPassowrd = strPass;
+					this.strDispPassword = strPass;
 				}
 			}
 		}

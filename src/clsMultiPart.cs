@@ -10,7 +10,7 @@ namespace Contents
 		private byte[] bPostData;
 		public byte[] bFileData;
 		public string strUploadFileName = "";
-		private string strboundary = "";
+		private string strBoundary = "";
 		private string strNewline = "\r\n";
 
 		public  clsMultiPart(byte[] _bPostData)
@@ -21,7 +21,7 @@ namespace Contents
 			string strB1 = "multipart/form-data; boundary=";
 			int pos = strContentType.IndexOf (strB1);
 			if (pos >= 0) {
-				strboundary = "--" + strContentType.Substring(strB1.Length);
+				strBoundary = "--" + strContentType.Substring(strB1.Length);
 				this.subParse();
 			}
 
@@ -30,7 +30,7 @@ namespace Contents
 
 		private void subParse ()
 		{
-			string strTmp1 = strboundary + strNewline;
+			string strTmp1 = strBoundary + strNewline;
 			byte[] bTmp1 = encSjis.GetBytes (strTmp1);
 			int pos1 = clsCommon.byteIndexOf (bPostData, bTmp1);
 			if (pos1 < 0) {
@@ -68,7 +68,7 @@ namespace Contents
 				}
 
 				pos2 = pos3 + bTmp1.Length;
-				stF1 = strNewline + strboundary;
+				stF1 = strNewline + strBoundary;
 				bTmp1 = encSjis.GetBytes (stF1);
 				pos3 = clsCommon.byteIndexOf (bPostData, bTmp1, pos2);
 				if (pos3 < 0) {

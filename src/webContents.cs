@@ -39,7 +39,7 @@ namespace Contents
                     objEnvironments.strFuncName == clsCommon.glbFuncSearch)
                 {
                     string strPassword = objEnvironments.funcGetPostValues("password");
-                    if (objEnvironments.strDispPassowrd != strPassword)
+                    if (objEnvironments.strDispPassword != strPassword)
                     {
                         subInputPassword();
                         return;
@@ -106,7 +106,7 @@ namespace Contents
                         //管理者モード
                         subAdmin();
                         //ロックされたフォルダは管理者以外に表示しない
-                        if (objEnvironments.flgAdmin || objEnvironments.strDispPassowrd.Length == 0)
+                        if (objEnvironments.flgAdmin || objEnvironments.strDispPassword.Length == 0)
                             strFuncName = clsCommon.glbFuncDisp;
                     }
                     if (strFuncName == clsCommon.glbFuncDisp)
@@ -417,7 +417,7 @@ namespace Contents
             }
             else
             {
-                if (strPassword != objEnvironments.strAdminPassowrd)
+                if (strPassword != objEnvironments.strAdminPassword)
                 {
                     subError("パスワードが間違っています<BR>");
                 }
@@ -449,7 +449,7 @@ namespace Contents
             sbBuffer.Append("<tr><td width=\"1%\"></td><td class=\"title\" width=\"45%\">" + strLink + "</td>\n");
 
             //管理者モードの場合はカラム追加
-            if (objEnvironments.strAdminPassowrd.Length > 0)
+            if (objEnvironments.strAdminPassword.Length > 0)
             {
                 strLink = funcMakeLink(clsCommon.glbFuncAdmin, objEnvironments.strCurrentDir);
                 sbBuffer.Append("<form action=\"" + strLink + "\" method=\"post\">\n");
@@ -558,7 +558,7 @@ namespace Contents
             else
             {
                 strMessage = funcMakeLink(clsCommon.glbFuncDownload, objFileItem.strFullName);
-                strImage = clsCommon.glbImageFolder + "/" + clsCommon.funcFileExtensionGiff(objFileItem.strExtension);
+                strImage = clsCommon.glbImageFolder + "/" + clsCommon.funcFileExtensionGif(objFileItem.strExtension);
                 sbBuffer.Append("<td class=\"Icon\" width=\"5%\"><a href=\"" + strMessage + "\">\n<img src=\"" + strImage + "\" border=\"0\"></a></td>");
                 if (isControlFile(objFileItem))
                 {
@@ -706,7 +706,7 @@ namespace Contents
                 sbBuffer.Append("<td width=\"1%\"></td>\n");
             }
             strLink = funcMakeLink(clsCommon.glbFuncDownload, objFileItem.strFullName);
-            strImage = clsCommon.glbImageFolder + "/" + clsCommon.funcFileExtensionGiff(objFileItem.strExtension);
+            strImage = clsCommon.glbImageFolder + "/" + clsCommon.funcFileExtensionGif(objFileItem.strExtension);
             sbBuffer.Append("<td class=\"Icon\" width=\"5%\"><a href=\"" + strLink + "\">\n<img src=\"" + strImage + "\" border=\"0\"></a></td>");
 
             if (isControlFile(objFileItem))
@@ -756,7 +756,7 @@ namespace Contents
             return false;
         }
 
-        //フォルダ履歴(Toopボタン等)
+        //フォルダ履歴(Topボタン等)
         string funcFolderHistory()
         {
             string strMessage = "";
@@ -825,38 +825,38 @@ namespace Contents
 
         string funcNews()
         {
-            StringBuilder sbMassage = new StringBuilder();
+            StringBuilder sbMessage = new StringBuilder();
             string strNews = objEnvironments.strCurrentDir + "/" + clsCommon.glbFileNews;
             string strMessage = clsCommon.funcGetNews(strNews);
 
-            sbMassage.Append("<table class=\"table3\" align=\"center\" height=\"50\"><tr>\n");
-            sbMassage.Append("<td valign=\"top\"><font color=\"#006633\">" + strMessage + "</font></td></tr></table>\n");
-            return sbMassage.ToString();
+            sbMessage.Append("<table class=\"table3\" align=\"center\" height=\"50\"><tr>\n");
+            sbMessage.Append("<td valign=\"top\"><font color=\"#006633\">" + strMessage + "</font></td></tr></table>\n");
+            return sbMessage.ToString();
         }
 
         string funcSearch()
         {
             string strMessage = "";
-            StringBuilder sbMassage = new StringBuilder();
+            StringBuilder sbMessage = new StringBuilder();
 
             string strPath = objEnvironments.strCurrentDir;
             string strBufPath = clsCommon.funcScramble(strPath);
 
-            sbMassage.Append("<table class=\"table3\" align=\"center\" height=\"20\">\n");
+            sbMessage.Append("<table class=\"table3\" align=\"center\" height=\"20\">\n");
 
             //検索
             strMessage = funcMakeLink(clsCommon.glbFuncSearch, strPath);
-            sbMassage.Append("<tr class=\"inp\">\n");
-            sbMassage.Append("<td width=\"20%\" valign=\"middle\"><font color=#696969>検索条件</font></td>\n");
-            sbMassage.Append("<form action=\"" + strMessage + "\" method=\"post\">\n");
-            sbMassage.Append("<td width=\"70%\" valign=\"middle\">\n");
-            sbMassage.Append("<input type=\"text\" name=\"condition\" size=\"80\">\n");
-            sbMassage.Append("</td>\n");
-            sbMassage.Append("<td width=\"10%\" align=\"left\">\n");
-            sbMassage.Append("<button type=\"submit\" name=\"submit\" value=\"検索\"><font color=\"#FF0000\"><b>検索</b></font>\n");
-            sbMassage.Append("</td></form></tr></table>\n");
+            sbMessage.Append("<tr class=\"inp\">\n");
+            sbMessage.Append("<td width=\"20%\" valign=\"middle\"><font color=#696969>検索条件</font></td>\n");
+            sbMessage.Append("<form action=\"" + strMessage + "\" method=\"post\">\n");
+            sbMessage.Append("<td width=\"70%\" valign=\"middle\">\n");
+            sbMessage.Append("<input type=\"text\" name=\"condition\" size=\"80\">\n");
+            sbMessage.Append("</td>\n");
+            sbMessage.Append("<td width=\"10%\" align=\"left\">\n");
+            sbMessage.Append("<button type=\"submit\" name=\"submit\" value=\"検索\"><font color=\"#FF0000\"><b>検索</b></font>\n");
+            sbMessage.Append("</td></form></tr></table>\n");
 
-            return sbMassage.ToString();
+            return sbMessage.ToString();
         }
 
         string funcMakeLink(string strFunc, string strPath)
