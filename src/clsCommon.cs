@@ -150,10 +150,10 @@ namespace Contents
                 // gives 30 and 38, "Ls"; so "A" becomes "MtLs", four output characters for each
                 // input character.
                 int diff = by + intScrambleKey;
-                int prime1 = diff / totalSize;
-                int prime2 = diff % totalSize;
+                int intQuotient = diff / totalSize;
+                int intRemainder = diff % totalSize;
                 // 商を取得する処理
-                strRetMsg += (chrScramble[prime1].ToString() + chrScramble[prime2].ToString());
+                strRetMsg += (chrScramble[intQuotient].ToString() + chrScramble[intRemainder].ToString());
             }
             return strRetMsg;
         }
@@ -183,27 +183,27 @@ namespace Contents
             //スクランブル配列のサイズ
             int totalSize = chrScramble.Length;
             //CHAR配列に格納する
-            char[] pri = strMsg.ToCharArray();
+            char[] chrMsg = strMsg.ToCharArray();
             //メモリを確保する
-            byte[] bytData = new byte[pri.Length / 2];
+            byte[] bytData = new byte[chrMsg.Length / 2];
             for (int i = 0, j = 0; i < strMsg.Length; i = i + 2)
             {
                 // The two subtractions undo the key in the same split it was added: 1958/64 is 30
                 // and 1958%64 is 38, so (q-30)*64 + (r-38) equals q*64+r-1958, the original byte.
                 // "MtLs" gives (31-30)*64+(39-38)=65 and (30-30)*64+(38-38)=0, the two bytes of
                 // "A".
-                int prime1 = intScrambleKey / totalSize;
-                int prime2 = (funcScrambleChar(pri[i]) - prime1) * totalSize;
-                prime1 = intScrambleKey % totalSize;
-                int prime3 = funcScrambleChar(pri[i + 1]) - prime1;
+                int intKeyPart = intScrambleKey / totalSize;
+                int intUpper = (funcScrambleChar(chrMsg[i]) - intKeyPart) * totalSize;
+                intKeyPart = intScrambleKey % totalSize;
+                int intLower = funcScrambleChar(chrMsg[i + 1]) - intKeyPart;
                 // A character not in the table makes funcScrambleChar return -1, which can drive
                 // the sum below zero; the whole result is then an empty string.
-                if (prime2 + prime3 < 0)
+                if (intUpper + intLower < 0)
                 {
                     strRetMsg = "";
                     return strRetMsg;
                 }
-                bytData[j++] = (byte)(prime2 + prime3);
+                bytData[j++] = (byte)(intUpper + intLower);
             }
             //文字列に変換する
             strRetMsg =  Encoding.Unicode.GetString(bytData);

@@ -222,15 +222,15 @@ namespace Contents
 				return;
 			}
 			NameValueCollection nvc1 = System.Web.HttpUtility.ParseQueryString (strQueryString, this.encSjis);
-			foreach (string str2 in nvc1.AllKeys) {
-				string strWork = nvc1[str2];
+			foreach (string strKey in nvc1.AllKeys) {
+				string strWork = nvc1[strKey];
 				string strWork1 = "";
 				if (clsCommon.flgScramble != 0) {
 					strWork1 = clsCommon.funcUnScramble (strWork);
 					if (strWork1.Length > 0) strWork = strWork1;
 				}
 				webParameter objWork = new webParameter ();
-				objWork.strName = str2;
+				objWork.strName = strKey;
 				objWork.strValue = strWork;
 				this.arrayParameter.Add (objWork);
 				if (objWork.strName == clsCommon.glbFunc) {									//mode value
@@ -263,11 +263,11 @@ namespace Contents
 			string strPostString = funcGetPostString ();
 			if (strPostString.Length > 0) {
 				NameValueCollection nvc1 = System.Web.HttpUtility.ParseQueryString (strPostString, this.encSjis);
-				foreach (string str2 in nvc1.AllKeys) {
-					string strWork = nvc1[str2];
+				foreach (string strKey in nvc1.AllKeys) {
+					string strWork = nvc1[strKey];
 					webParameter objWork = new webParameter ();
-					objWork.strName = str2;
-					if (str2 == "password" || str2 == "fname" || str2 == "condition" || str2 == "select") objWork.strValue = strWork;			//条件等は暗号化不要
+					objWork.strName = strKey;
+					if (strKey == "password" || strKey == "fname" || strKey == "condition" || strKey == "select") objWork.strValue = strWork;			//条件等は暗号化不要
 					else objWork.strValue = clsCommon.funcUnScramble (strWork);
 					this.arrayPost.Add (objWork);
 				}

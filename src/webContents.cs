@@ -52,7 +52,7 @@ namespace Contents
                      objEnvironments.strFuncName == clsCommon.glbFuncDelCheck ||
                      objEnvironments.strFuncName == clsCommon.glbFuncMkdir))
                 {
-                    subError2("　管理者モードではありません。");
+                    subErrorPage("　管理者モードではありません。");
                     return;
                 }
 
@@ -374,7 +374,7 @@ namespace Contents
             if (!File.Exists(strPath) ||
                 (!objEnvironments.flgAdmin && (strCmpFile == clsCommon.glbFilePassAdmin || strCmpFile == clsCommon.glbFilePassView)))
             {
-                subError2("ファイルがありません[" + HttpUtility.HtmlEncode(strPath) + "]");
+                subErrorPage("ファイルがありません[" + HttpUtility.HtmlEncode(strPath) + "]");
             }
             else
             {
@@ -492,7 +492,7 @@ namespace Contents
             }
             else
             {
-                sbBuffer.Append(subSearchResultList(strParam));
+                sbBuffer.Append(funcSearchResultList(strParam));
             }
 
             sbBuffer.Append("</tr></table></body>\n");
@@ -501,7 +501,7 @@ namespace Contents
             clsCommon.printf(sbBuffer.ToString());
         }
 
-        string subSearchResultList(string strParam)
+        string funcSearchResultList(string strParam)
         {
             clsListFile objFileList = new clsListFile(objEnvironments, strParam);
             string strPath = objEnvironments.strCurrentDir;
@@ -1016,7 +1016,7 @@ namespace Contents
             clsCommon.printf(sbBuffer.ToString());
         }
 
-        void subError2(string strError)
+        void subErrorPage(string strError)
         {
             subHtmlHeader();
             subError(strError);
