@@ -569,7 +569,7 @@ namespace Contents
                     sbBuffer.Append("<td class=\"TextData\">" + objFileItem.strFileName + "</td>\n");
                 }
             }
-            sbBuffer.Append("<td class=\"NumData\">" + objFileItem.dtUpdate.ToString("yyyy/MM/dd HH:mm") + "</td>\n");
+            sbBuffer.Append("<td class=\"NumData\">" + clsCommon.funcConvertDate(objFileItem.dtUpdate) + "</td>\n");
             sbBuffer.Append("</tr>\n");
             return sbBuffer;
         }
@@ -717,7 +717,7 @@ namespace Contents
             {
                 sbBuffer.Append("<td class=\"TextData\" >" + objFileItem.strFileName + "</td>\n");
             }
-            sbBuffer.Append("<td class=\"NumData\" >" + objFileItem.dtUpdate.ToString("yyyy/MM/dd HH:mm") + "</td>\n");
+            sbBuffer.Append("<td class=\"NumData\" >" + clsCommon.funcConvertDate(objFileItem.dtUpdate) + "</td>\n");
 
             sbBuffer.Append("</tr>\n");
             return sbBuffer;
@@ -923,7 +923,7 @@ namespace Contents
 
         public void subHtmlHeader()
         {
-            string strTitle = objEnvironments.funcGetValues("title");
+            string strTitle = objEnvironments.funcGetValues(clsCommon.glbTitle);
 
             StringBuilder sbHtml = new StringBuilder();
             sbHtml.Append("Content-type: text/html\n");
@@ -937,7 +937,7 @@ namespace Contents
             //CSS & style
             sbHtml.Append("<style type=\"text/css\">\n");
             sbHtml.Append("<!--\n");
-            sbHtml.Append(".table    { width:800; text-align:center}\n");
+            sbHtml.Append(".table    { width:" + clsCommon.glbWidthTable + "; text-align:center}\n");
             //管理者メニュー部
             string strImage = clsCommon.glbImageFolder + "/folder_back.gif";
             sbHtml.Append(".table2   { background-image:url(" + strImage + ");\n");

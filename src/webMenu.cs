@@ -13,7 +13,7 @@ namespace Contents
 		{
 			objEnvironments = _objEnvironments;
 
-			string strConfig = objEnvironments.funcGetValues ("config");				
+			string strConfig = objEnvironments.funcGetValues (clsCommon.glbConfig);				
 			this.objConfigdata = new clsConfigData (strConfig);						//未指定なら項目なし
 		}
 
@@ -26,7 +26,7 @@ namespace Contents
 				if (objParam.strName == "MENU") {
 					nNumber++;
 					string[] strArray = objParam.strValue.Split (',');
-					string strParam = "config=" + clsCommon.funcScramble (this.objConfigdata.strFileConfig) + "&title=" + clsCommon.funcScramble (strArray [0]);
+					string strParam = clsCommon.glbConfig + "=" + clsCommon.funcScramble (this.objConfigdata.strFileConfig) + "&" + clsCommon.glbTitle + "=" + clsCommon.funcScramble (strArray [0]);
 					string strFunctionMenu = "\tfunction lc" + nNumber + "() {\n\t    urlLoc = makeLoc(\"" + strParam + "\");\n\t    openSubform (urlLoc);return;\n  }\n";
 					sbJavascriptFunction.Append (strFunctionMenu);
 					string strImage = "<img src=\"" + clsCommon.glbImageFolder + "/pin_o.gif\"><a href=\"javascript:lc" + nNumber + "()\"><b><font size=\"+0\">" + strArray[0] + "</font></b></a><br>\n";
@@ -68,7 +68,7 @@ namespace Contents
 			sbOutput.Append ("     location.reload();\n");		//reloadちょっと強引
 			sbOutput.Append ("     return;\n");
 			sbOutput.Append (" }\n");
-			string strTop = "config=" + clsCommon.funcScramble (this.objConfigdata.strFileConfig) + "&" + clsCommon.glbFunc + "=" + clsCommon.funcScramble (clsCommon.glbFuncTop);
+			string strTop = clsCommon.glbConfig + "=" + clsCommon.funcScramble (this.objConfigdata.strFileConfig) + "&" + clsCommon.glbFunc + "=" + clsCommon.funcScramble (clsCommon.glbFuncTop);
 			sbOutput.Append ("\tfunction topSubform() {\n");
 			sbOutput.Append ("\t    urlLoc = makeLoc(\"" + strTop + "\");\n");
 			sbOutput.Append ("\t    openSubform (urlLoc);return;\n");

@@ -13,7 +13,7 @@ namespace Contents
 		{
 			objEnvironments = _objEnvironments;
 
-			string strConfig = objEnvironments.funcGetValues ("config");				
+			string strConfig = objEnvironments.funcGetValues (clsCommon.glbConfig);				
 			this.objConfigdata = new clsConfigData (strConfig);						//未指定なら項目なし
 		}
 
