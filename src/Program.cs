@@ -136,8 +136,7 @@ namespace Contents
             // Parameters are decoded as Shift_JIS rather than UTF-8, so each Japanese character
             // arrives as two percent-escaped bytes.
             Encoding enc = Encoding.GetEncoding("shift_jis");
-            string strTmp = HttpUtility.UrlDecode(strParameter, enc);
-            return strTmp;
+            return HttpUtility.UrlDecode(strParameter, enc);
         }
 
         static void testEnc()

@@ -179,7 +179,6 @@ namespace Contents
                 // scrambled and yields an empty string rather than the input.
                 return "";
             }
-            String strRetMsg = "";
             //スクランブル配列のサイズ
             int totalSize = chrScramble.Length;
             //CHAR配列に格納する
@@ -200,14 +199,12 @@ namespace Contents
                 // the sum below zero; the whole result is then an empty string.
                 if (intUpper + intLower < 0)
                 {
-                    strRetMsg = "";
-                    return strRetMsg;
+                    return "";
                 }
                 bytData[j++] = (byte)(intUpper + intLower);
             }
             //文字列に変換する
-            strRetMsg =  Encoding.Unicode.GetString(bytData);
-            return strRetMsg;
+            return Encoding.Unicode.GetString(bytData);
         }
         //----------------------------------------------------------
         //復号化文字チェック
@@ -267,7 +264,7 @@ namespace Contents
                 sr.Close();
                 sr.Dispose();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -298,7 +295,7 @@ namespace Contents
                 sr.Close();
                 sr.Dispose();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
@@ -311,8 +308,7 @@ namespace Contents
         {
             // The '/' in the format is the custom date separator, so the character it produces
             // follows the current culture.
-            String strData = dtDate.ToString("yyyy/MM/dd HH:mm");
-            return strData;
+            return dtDate.ToString("yyyy/MM/dd HH:mm");
         }
         public static String funcConvertDate()
         {

@@ -79,8 +79,7 @@ namespace Contents
             int intIndex = strRet.IndexOf('#');
             if (intIndex < 0)
                 return strRet;
-            String strWork = strRet.Substring(0, intIndex);
-            return strWork;
+            return strRet.Substring(0, intIndex);
         }
         //----------------------------------------------------------
         //パラメータクラス
@@ -89,8 +88,7 @@ namespace Contents
         {
             public bool funcParse(String s)
             {
-                String strMsg = s;
-                String[] sarray = strMsg.Split('|');
+                String[] sarray = s.Split('|');
                 // Both halves are trimmed but may be empty, so "TITLE|" is accepted and sets the
                 // title to an empty string.
                 if (sarray.Length != 2)

@@ -119,8 +119,7 @@ namespace Contents
 			private Encoding encSjis = Encoding.GetEncoding ("Shift_JIS");
 			public bool funcParseHexString(string strParameter)
 			{
-				string sRecord = strParameter;
-				string[] sa1 = sRecord.Split ('=');
+				string[] sa1 = strParameter.Split ('=');
 				if (sa1.Length != 2) {														//invalid parameter(name = value)
 					return false;
 				}
@@ -150,8 +149,7 @@ namespace Contents
 				if (clsCommon.flgScramble == 0) {
 					return this.funcParseNormalString (strParameter);
 				}
-				string sRecord = strParameter;
-				string[] sa1 = sRecord.Split ('=');
+				string[] sa1 = strParameter.Split ('=');
 				if (sa1.Length != 2) {														//invalid parameter(name = value)
 					return false;
 				}
@@ -165,9 +163,7 @@ namespace Contents
 			}
 			public bool funcParseNormalString(string strParameter)
 			{
-				string strWork1 = System.Web.HttpUtility.UrlDecode (strParameter, this.encSjis);
-				string sRecord = strWork1;
-				string[] sa1 = sRecord.Split ('=');
+				string[] sa1 = System.Web.HttpUtility.UrlDecode (strParameter, this.encSjis).Split ('=');
 				if (sa1.Length != 2) {														//invalid parameter(name = value)
 					return false;
 				}
@@ -201,8 +197,7 @@ namespace Contents
 
 		private void subGetEnvironment()
 		{
-			string strQueryString = "";								//Get Method
-			strQueryString = Environment.GetEnvironmentVariable("QUERY_STRING");
+			string strQueryString = Environment.GetEnvironmentVariable("QUERY_STRING");								//Get Method
 			string strRequestMethod = Environment.GetEnvironmentVariable("REQUEST_METHOD");
 			this.subParseQueryString (strQueryString);											//Parse getting parameters
 
@@ -247,7 +242,7 @@ namespace Contents
 
 		public void subParseMultiPartForm()
 		{
-			int nLength = funcReadPostData ();													//C#でpostを読む
+			funcReadPostData ();													//C#でpostを読む
 			objPart = new clsMultiPart(this.bPostData);
 			if (objPart.strUploadFileName.Length > 0) {										//ファイル名をpost値に追加
 				webParameter objWork = new webParameter ();
@@ -275,11 +270,9 @@ namespace Contents
 		}
 		private string funcGetPostString()
 		{
-			int nLength = funcReadPostData ();													//C#でpostを読む
+			funcReadPostData ();													//C#でpostを読む
 
-			string strPost = this.encSjis.GetString(this.bPostData);
-
-			return strPost;
+			return this.encSjis.GetString(this.bPostData);
 		}
 		private int funcReadPostData()
 		{

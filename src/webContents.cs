@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using System.IO;
-using System.Net.Mime;
 using System.Web;
 
 namespace Contents
@@ -186,7 +185,6 @@ namespace Contents
         //*****************************************************
         void subSearch()
         {
-            string strPath = objEnvironments.strCurrentDir;
             string strCondition = objEnvironments.funcGetPostValues("condition");
             if (strCondition.Length == 0)
             {
@@ -504,7 +502,6 @@ namespace Contents
         string funcSearchResultList(string strParam)
         {
             clsListFile objFileList = new clsListFile(objEnvironments, strParam);
-            string strPath = objEnvironments.strCurrentDir;
 
             StringBuilder sbBuffer = new StringBuilder();
             sbBuffer.Append("<table class=\"table\" frame=\"below\" rules=\"rows\" align=\"center\" cellspacing=\"1\" cellpadding=\"1\">\n");
@@ -577,7 +574,6 @@ namespace Contents
         string funcFolderFileList()
         {
             clsListFile objFileList = new clsListFile(objEnvironments);
-            string strLink = "";
             //表示用
             StringBuilder sbBuffer = new StringBuilder();
             sbBuffer.Append("<table class=\"table\" frame=\"below\" rules=\"rows\" align=\"center\" cellspacing=\"1\" cellpadding=\"0\">\n");
@@ -840,7 +836,6 @@ namespace Contents
             StringBuilder sbMessage = new StringBuilder();
 
             string strPath = objEnvironments.strCurrentDir;
-            string strBufPath = clsCommon.funcScramble(strPath);
 
             sbMessage.Append("<table class=\"table3\" align=\"center\" height=\"20\">\n");
 
