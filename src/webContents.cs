@@ -157,7 +157,7 @@ namespace Contents
             {
                 subError("　ファイルが選択されていません。");
             }
-            else if (strFname.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || strFname == "." || strFname == "..")
+            else if (isInvalidFileName(strFname))
             {
                 //不正文字のチェック
                 subError("　ファイル名[" + HttpUtility.HtmlEncode(strFname) + "]が不正です。");
@@ -205,7 +205,7 @@ namespace Contents
             string strSelect = objEnvironments.funcGetPostValues("select");
             string strFileName = objEnvironments.funcGetPostValues("filename");
             string strFullName = objEnvironments.strCurrentDir + "/" + strFileName;
-            if (strFileName.Length == 0 || strFileName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || strFileName == "." || strFileName == "..")
+            if (strFileName.Length == 0 || isInvalidFileName(strFileName))
             {
                 subError("　ファイル名[" + HttpUtility.HtmlEncode(strFileName) + "]が不正です。");
                 return;
@@ -732,6 +732,12 @@ namespace Contents
                 return false;
             }
             return true;
+        }
+
+        //ファイル名の不正文字チェック
+        bool isInvalidFileName(string strName)
+        {
+            return strName.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || strName == "." || strName == "..";
         }
 
         bool isControlFile(clsListFile.clsItem objFileItem)
